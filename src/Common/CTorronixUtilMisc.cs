@@ -1,0 +1,13 @@
+using Tecnomatix.Engineering;
+namespace TxEuFanucUtil.Common
+{
+    /// <summary>
+    /// Sealed and has no members beyond an empty constructor.
+    /// </summary>
+    public sealed class CTorronixUtilMisc
+    {
+        public CTorronixUtilMisc()
+        {
+	    }
+    }
+}
