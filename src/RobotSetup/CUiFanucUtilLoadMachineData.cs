@@ -320,6 +320,11 @@ namespace TxEuFanucUtil.RobotSetup
 
         private void InitFolderBrowser(FolderBrowserDialog dlg)
         {
+            dlg.Description = "Select the virtual robot folder";
+            if (Directory.Exists(m_tbxVirtualRobot.Text))
+            {
+                dlg.SelectedPath = m_tbxVirtualRobot.Text;
+            }
         }
 
 	    private void UpdateUi()

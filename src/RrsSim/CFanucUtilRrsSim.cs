@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Tecnomatix.Engineering;
+using TxEuFanucUtil.Common;
 using TxEuOlpUtil;
 
 
