@@ -88,11 +88,12 @@ namespace Tecnomatix.Engineering
         }
 
         //=========================
-        //! Adds a target with the selected accuracy; its id is its place in the list, from 1
+        //! Adds a target with the selected accuracy, the only thing the stand-in moves by; its id
+        //! is its place in the list, from 1
         public uint SetNextTarget(string sTargetName)
         {
-            m_targets.Add(new KeyValuePair<string, int>(sTargetName, PointAccuracy));
-            return (uint)m_targets.Count;
+            m_aiTargetAccuracies.Add(PointAccuracy);
+            return (uint)m_aiTargetAccuracies.Count;
         }
 
         //=========================
@@ -101,10 +102,11 @@ namespace Tecnomatix.Engineering
         public void StartMotion()
         {
             int iReachedBefore = m_iReachedCount;
-            bool bNewTarget = m_targets.Count > m_iStartedCount;
-            m_iStartedCount = m_targets.Count;
-            while (m_iReachedCount < m_targets.Count && (m_targets[m_iReachedCount].Value == C_POINT_ACCURACY_FINE
-                || m_iReachedCount + 1 < m_targets.Count || !bNewTarget))
+            int iTargetCount = m_aiTargetAccuracies.Count;
+            bool bNewTarget = iTargetCount > m_iStartedCount;
+            m_iStartedCount = iTargetCount;
+            while (m_iReachedCount < iTargetCount && (m_aiTargetAccuracies[m_iReachedCount] == C_POINT_ACCURACY_FINE
+                || m_iReachedCount + 1 < iTargetCount || !bNewTarget))
             {
                 m_iReachedCount++;
             }
@@ -126,7 +128,7 @@ namespace Tecnomatix.Engineering
         }
 
         private const int C_POINT_ACCURACY_FINE = 1;
-        private List<KeyValuePair<string, int>> m_targets = new List<KeyValuePair<string, int>>();
+        private List<int> m_aiTargetAccuracies = new List<int>();
         private int m_iReachedCount;
         private int m_iStartedCount;
     }
