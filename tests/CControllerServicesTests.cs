@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TxEuFanucUtil.Tests
 {
-    public class CControllerServicesTests
+    public class CControllerServicesTests : CFolderTest
     {
         private static CExampleControllerServices Services(string sModulePath)
         {
@@ -17,7 +17,7 @@ namespace TxEuFanucUtil.Tests
         [Fact]
         public void ListsTheStandardAndSpecificModelsOfEachVersion()
         {
-            string sModule = CTestUtil.NewFolder();
+            string sModule = NewFolder();
             CTestUtil.WriteFile(Path.Combine(sModule, "VERSION", "5.20", "standard.cfg"), "S400-160\n\n  P3265 \n");
             CTestUtil.WriteFile(Path.Combine(sModule, "VERSION", "5.20", "specific.cfg"), "ROBOT1\n");
 
@@ -27,7 +27,7 @@ namespace TxEuFanucUtil.Tests
         [Fact]
         public void ReportsAModuleWithoutVersionFolder()
         {
-            string sModule = CTestUtil.NewFolder();
+            string sModule = NewFolder();
             string[] asTypes = null;
 
             string sOutput = CTestUtil.ConsoleOf(() => asTypes = Services(sModule).GetAvailableManipulatorTypes());

@@ -9,16 +9,17 @@ using Xunit;
 
 namespace TxEuFanucUtil.Tests
 {
-    public class CLoadMachineDataTests
+    public class CLoadMachineDataTests : CFolderTest
     {
-        private readonly string m_sRobotArea = CTestUtil.NewFolder();
+        private readonly string m_sRobotArea;
         private readonly string m_sVirtualRobot;
         private readonly COlpUtilRobotSystem m_robotSystem;
         private readonly COlpUtilApplicationLayer m_app;
 
         public CLoadMachineDataTests()
         {
-            m_sVirtualRobot = Path.Combine(CTestUtil.NewFolder(), "ROBOT1");
+            m_sRobotArea = NewFolder();
+            m_sVirtualRobot = Path.Combine(NewFolder(), "ROBOT1");
             CTestUtil.WriteFile(Path.Combine(m_sVirtualRobot, "frvirt.dat"), "\n  FANUC virtual robot V7.70P/12\n");
             CTestUtil.WriteFile(Path.Combine(m_sVirtualRobot, "sub", "sysvars.dat"), "data");
             m_robotSystem = new COlpUtilRobotSystem { RrsRobotPathName = m_sRobotArea };

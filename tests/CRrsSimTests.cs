@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TxEuFanucUtil.Tests
 {
-    public class CRrsSimTests
+    public class CRrsSimTests : CFolderTest
     {
         //=========================
         //! The example's simulation, showing the target id it last read from the RCS
@@ -73,7 +73,7 @@ namespace TxEuFanucUtil.Tests
         [Fact]
         public void SimulatesAProgramFileTheExampleWay()
         {
-            string sProgram = Path.Combine(CTestUtil.NewFolder(), "program.txt");
+            string sProgram = Path.Combine(NewFolder(), "program.txt");
             CTestUtil.WriteFile(sProgram, "P1 JointInterpolated 50 PERCENT FINE - world toolframe\n\nP2 Linear 500 LINEAR CNT - uframe3 tool5\n"
                 + "P3 Circular 90 ROTATIONAL CNT 1 uframe tool2\nP4 Spline 2 TIME CNT - world toolframe\n");
 

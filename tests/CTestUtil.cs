@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -7,17 +8,33 @@ using Xunit;
 
 namespace TxEuFanucUtil.Tests
 {
-    internal static class CTestUtil
+    //=========================
+    //! Base of the tests that make folders: they are deleted when xunit disposes of the test
+    public abstract class CFolderTest : IDisposable
     {
         //=========================
         //! A new empty folder under the temp folder
-        public static string NewFolder()
+        protected string NewFolder()
         {
             string sFolder = Path.Combine(Path.GetTempPath(), "fanucutil-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(sFolder);
+            m_asFolders.Add(sFolder);
             return sFolder;
         }
 
+        public void Dispose()
+        {
+            foreach (string sFolder in m_asFolders)
+            {
+                Directory.Delete(sFolder, true);
+            }
+        }
+
+        private readonly List<string> m_asFolders = new List<string>();
+    }
+
+    internal static class CTestUtil
+    {
         public static void WriteFile(string sPath, string sText)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(sPath));
