@@ -23,6 +23,15 @@ namespace TxEuFanucUtil.Tests
             {
                 get { return m_rrsCurrentTargetId; }
             }
+
+            //=========================
+            //! Set to have the RCS refuse the next targets
+            public bool RefusesTargets;
+
+            public override bool SetNextTarget(COlpUtilLocation loc)
+            {
+                return !RefusesTargets && base.SetNextTarget(loc);
+            }
         }
 
         //=========================
@@ -148,6 +157,10 @@ namespace TxEuFanucUtil.Tests
 
             Run(false, "P3 Linear 100 LINEAR FINE - world toolframe");
             Assert.Equal(new object[] { "P1", "P2" }, m_actionsRun.ToArray());
+
+            Assert.Equal(EnumOlpUtilSimulationStatus.FINISHED, m_sim.PerformActionAtLocation(p1, null, null));
+            m_sim.AutoTeach = true;
+            Assert.Equal(EnumOlpUtilSimulationStatus.FINISHED, m_sim.PerformActionAtLocation(m_sim.GetCurrentTargetLocation(), null, null));
         }
 
         [Fact]
@@ -165,6 +178,10 @@ namespace TxEuFanucUtil.Tests
             Assert.Equal(TxRRSMotionType.JointInterpolated, m_rcs.MotionType);
             Assert.Equal(100, m_rcs.JointSpeed);
             Assert.Equal(0, m_rcs.AdvanceMotion);
+
+            Run(false, "P2 Linear 500 LINEAR CNT - world toolframe");
+            m_sim.RefusesTargets = true;
+            Assert.Equal(EnumOlpUtilSimulationStatus.FINISHED, m_sim.ForceFullArrival());
         }
 
         [Theory]

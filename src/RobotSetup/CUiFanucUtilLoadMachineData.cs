@@ -138,15 +138,17 @@ namespace TxEuFanucUtil.RobotSetup
         //
         private void OnVirtualClickCb(object sender, EventArgs e)
         {
-            FolderBrowserDialog dlg = new FolderBrowserDialog();
-            InitFolderBrowser(dlg);
-
-            DialogResult result = dlg.ShowDialog(this);
-            if (result != DialogResult.OK)
+            using (FolderBrowserDialog dlg = new FolderBrowserDialog())
             {
-                return;
+                InitFolderBrowser(dlg);
+
+                DialogResult result = dlg.ShowDialog(this);
+                if (result != DialogResult.OK)
+                {
+                    return;
+                }
+                m_tbxVirtualRobot.Text = dlg.SelectedPath;
             }
-            m_tbxVirtualRobot.Text = dlg.SelectedPath;
         }
 
         private void OnDeleteMachineDataClickCb(object sender, EventArgs e)
@@ -164,6 +166,9 @@ namespace TxEuFanucUtil.RobotSetup
                     string sDirVirtualRobot = Path.Combine(m_app.RobotSystem.RrsRobotPathName, Path.GetFileName(sVirtualRobotFolder));
 
                     StopRcsAndDeleteDirectory(sDirVirtualRobot);
+                    // Clearing the manipulator type drops the link to the deleted copy, so reopening
+                    // starts empty; a copy that could not be deleted keeps its link.
+                    m_oController.ManipulatorType = "";
 
                 }
                 catch (Exception except)
@@ -179,9 +184,6 @@ namespace TxEuFanucUtil.RobotSetup
                     m_tbxVirtualRobot.Text = "";
                     m_bInitDisplay = false;
                 }
-                // Clearing the manipulator type drops the link to the deleted copy, so reopening
-                // starts empty.
-                m_oController.ManipulatorType = "";
                 UpdateUi();
                 RestoreCursor();
             }
@@ -402,6 +404,10 @@ namespace TxEuFanucUtil.RobotSetup
                         return;
                     }
                 }
+                // A file without a version clears the previous folder's one, as a missing file does.
+                oFrvirdatFile.Close();
+                m_tbxRcsVersion.Text = "";
+                m_btnOk.Enabled = false;
             }
             else
             {

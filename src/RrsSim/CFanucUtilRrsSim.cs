@@ -145,10 +145,10 @@ namespace TxEuFanucUtil.RrsSim
         public override EnumOlpUtilSimulationStatus ForceFullArrival()
         {
             // This only acts once per location; a second call after the forced dummy target
-            // returns FINISHED.
-            if (CurrFlyByMode && !m_currentSimulatedLocForcedToFullArrival)
+            // returns FINISHED, and so does a call whose dummy target could not be sent.
+            if (CurrFlyByMode && !m_currentSimulatedLocForcedToFullArrival
+                && SimulateFineDummyTargetWithExplicitAdvance(EnumFanucUtilAdvanceMotion.NO_ADVANCE, null, null))
             {
-                SimulateFineDummyTargetWithExplicitAdvance(EnumFanucUtilAdvanceMotion.NO_ADVANCE, null, null);
                 m_currentSimulatedLocForcedToFullArrival = true;
                 return EnumOlpUtilSimulationStatus.WAITING;
             }
@@ -180,17 +180,17 @@ namespace TxEuFanucUtil.RrsSim
             if (AutoTeach && (loc == this.m_currentSimulatedLoc))
             {
                 // Two JogTCP actions on the same location leave the target id unchanged, so the
-                // callback runs at once instead of waiting.
-                return callback(loc, actionParams);
+                // callback runs at once instead of waiting; with no callback this just finishes.
+                return callback != null ? callback(loc, actionParams) : EnumOlpUtilSimulationStatus.FINISHED;
             }
 
             // get the target id from location
             uint iRrsTargetId = GetTargetIdFromLocation(loc);
-            // The target was already reached, so the callback runs now; a null callback here would
-            // throw.
+            // The target was already reached, so the callback runs now; with no callback this just
+            // finishes.
             if (m_rrsCurrentTargetId >= iRrsTargetId)
             {
-                return callback(loc, actionParams);
+                return callback != null ? callback(loc, actionParams) : EnumOlpUtilSimulationStatus.FINISHED;
             }
 
             // Add to pending array (called in COlpUtilRrsSim::OnMove)
