@@ -404,16 +404,11 @@ namespace TxEuFanucUtil.RobotSetup
                         return;
                     }
                 }
-                // A file without a version clears the previous folder's one, as a missing file does.
                 oFrvirdatFile.Close();
-                m_tbxRcsVersion.Text = "";
-                m_btnOk.Enabled = false;
             }
-            else
-            {
-                m_tbxRcsVersion.Text = "";
-                m_btnOk.Enabled = false;
-            }
+            // A file without a version clears the previous folder's one, as a missing file does.
+            m_tbxRcsVersion.Text = "";
+            m_btnOk.Enabled = false;
         }
     }
 }
