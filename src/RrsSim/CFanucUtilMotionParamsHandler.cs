@@ -97,7 +97,7 @@ namespace TxEuFanucUtil.RrsSim
 
                 case EnumFanucUtilAdvanceMotion.ADVANCE_ONE:
                     m_app.ReportDebugNote("Set Advance Motion 1");
-                    m_app.RrsEngineServices.SetAdvanceMotion(1);
+                    m_app.RrsEngineServices.SetAdvanceMotion((int)EnumFanucUtilAdvanceMotion.ADVANCE_ONE);
                     break;
             }
         }
